@@ -6,8 +6,69 @@ namespace Licensing {
     using System.Web.Services;
     using System.Web.Services.Protocols;
     using System.Xml.Serialization;
+    using LicenseSource = IntelliLock.Licensing.LicenseLocation;
 
     internal partial class LicenseKeyProvider : LicenseProvider {
+
+        /// <summary>
+        /// Checks the licence file <type.FullName>.lic in the folder of type's assembly.
+        /// </summary>
+        public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
+            lock (LicenseLock) {
+                LicenseFilePath = Path.Combine(Path.GetDirectoryName(type.Assembly.Location), type.FullName + ".lic");
+                LicensingHost.LicenseManager2 state = LicensingHost.LicenseManager2.eMWtungFk();
+                BlockVerifier license = new BlockVerifier();
+                string reason = null;
+                if (!File.Exists(LicenseFilePath))
+                    reason = "No licence file at " + LicenseFilePath;
+                else if (!license.TryParse(File.ReadAllBytes(LicenseFilePath)))
+                    reason = "The licence file is not valid";
+                else if (license.IsExpiredFlag || license.IsTimeLimited && DateTime.Now >= license.ExpiryDate) {
+                    state.erEAs6yBV(IntelliLock.Licensing.LicenseStatus.EvaluationExpired);
+                    reason = "The licence has expired";
+                } else if (state.Status == IntelliLock.Licensing.LicenseStatus.EvaluationExpired)
+                    reason = "The evaluation has expired";
+                if (reason != null) {
+                    if (allowExceptions) throw new LicenseException(type, instance, reason);
+                    return null;
+                }
+                state.Location = IntelliLock.Licensing.LicenseLocation.HDD;
+                state.LicenseFilePath = LicenseFilePath;
+                if (license.IsTimeLimited) ArmExpiry(license, type.Assembly);
+                return new KeyLicense(license.LicenseKey);
+            }
+        }
+
+        /// <summary>
+        /// A timer waits at most 4294967294 ms (about 49 days); a licence that ends later is armed
+        /// by a later start.
+        /// </summary>
+        private static void ArmExpiry(BlockVerifier license, System.Reflection.Assembly assembly) {
+            if (ExpiryHandler.Instance != null) ExpiryHandler.Instance.Release();
+            double due = (license.ExpiryDate - DateTime.Now).TotalMilliseconds;
+            if (due > 4294967294) return;
+            ExpiryHandler handler = new ExpiryHandler(license, assembly);
+            handler.ExpiryTimer = new System.Threading.Timer(handler.OnExpired, null, (long)due, System.Threading.Timeout.Infinite);
+            ExpiryHandler.Instance = handler;
+        }
+
+        internal static void ShowMessage(string text) {
+            System.Windows.Forms.MessageBox.Show(text);
+        }
+
+        private class KeyLicense : License {
+            private string key;
+
+            public KeyLicense(string key) {
+                this.key = key;
+            }
+
+            public override string LicenseKey {
+                get { return key; }
+            }
+
+            public override void Dispose() { }
+        }
 
         private partial class BlockVerifier {
 
@@ -263,6 +324,9 @@ namespace Licensing {
         }
 
         [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.42")]
+        internal delegate void ActivateCompletedEventHandler(object sender, ActivateCompletedEventArgs e);
+
+        [System.CodeDom.Compiler.GeneratedCodeAttribute("wsdl", "2.0.50727.42")]
         [System.Diagnostics.DebuggerStepThroughAttribute()]
         [System.ComponentModel.DesignerCategoryAttribute("code")]
         internal class ActivateCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
@@ -320,7 +384,7 @@ namespace Licensing {
                     }
                     if (license.KeepWindowOnTop) {
                         try {
-                            TerminateProcess(etaiyTey4(), 1);
+                            TerminateProcess(GetCurrentProcess(), 1);
                         } catch { }
                     }
                 } catch { }
@@ -333,7 +397,7 @@ namespace Licensing {
             internal void OnReminder(object state) {
                 reminderTimer.Dispose();
                 try {
-                    TerminateProcess(etaiyTey4(), 1);
+                    TerminateProcess(GetCurrentProcess(), 1);
                 } catch { }
             }
         }
@@ -365,5 +429,67 @@ namespace Licensing {
                 Instance = null;
             }
         }
+    }
+}
+
+namespace LicensingHost {
+    using System;
+    using System.IO;
+    using IntelliLock.Licensing;
+
+    /// <summary>
+    /// The one licence state of the program: its status, and where GetLicense found the licence.
+    /// </summary>
+    internal class LicenseManager2 {
+        private static LicenseManager2 instance;
+
+        internal LicenseStatus Status;
+        internal LicenseLocation Location;
+        internal string LicenseFilePath;
+
+        internal static LicenseManager2 eMWtungFk() {
+            if (instance == null) instance = new LicenseManager2();
+            return instance;
+        }
+
+        internal void erEAs6yBV(LicenseStatus status) {
+            Status = status;
+        }
+
+        internal LicenseLocation e6sPxRC38() {
+            return Location;
+        }
+
+        internal string eafU7MVIf() {
+            return LicenseFilePath;
+        }
+
+        /// <summary>
+        /// Appends the expired flag's pair to the licence file's body, so that a later start is
+        /// refused even with the clock turned back.
+        /// </summary>
+        internal void eJSDDYDHY(string path) {
+            byte[] data = File.ReadAllBytes(path);
+            string pair = StringResources.StringLookup.e0VAsq9Rp(13648) + "|" + StringResources.StringLookup.e0VAsq9Rp(14930);
+            if (data.Length > 4 + BitConverter.ToInt32(data, 0)) pair = "|" + pair;
+            byte[] bytes = System.Text.Encoding.Unicode.GetBytes(pair);
+            using (FileStream stream = new FileStream(path, FileMode.Append)) stream.Write(bytes, 0, bytes.Length);
+        }
+
+        internal void eO0urkQ6A(string path) {
+            eJSDDYDHY(path);
+        }
+    }
+}
+
+namespace IntelliLock.Licensing {
+    internal enum LicenseStatus {
+        NotExpired,
+        EvaluationExpired
+    }
+
+    internal enum LicenseLocation {
+        HDD,
+        ExternalAssembly
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Net.NetworkInformation;
 using System.Security.Cryptography;
 using System.Text;
 using System.ComponentModel;
@@ -79,6 +81,37 @@ namespace Licensing {
 			} finally {
 				System.Threading.Monitor.Exit(syncRoot);
 			}
+		}
+
+		internal static string GetFirstIdentifier() {
+			return Environment.MachineName;
+		}
+
+		internal static string GetSecondIdentifier() {
+			return Environment.UserName;
+		}
+
+		internal static string GetThirdIdentifier() {
+			return Environment.OSVersion.ToString();
+		}
+
+		internal static string GetFourthIdentifier() {
+			return Environment.ProcessorCount.ToString();
+		}
+
+		/// <summary>
+		/// The physical address of the first network adapter that has one, or empty where none has.
+		/// </summary>
+		internal static string GetFifthIdentifier() {
+			foreach (NetworkInterface adapter in NetworkInterface.GetAllNetworkInterfaces()) {
+				PhysicalAddress address = adapter.GetPhysicalAddress();
+				if (address.GetAddressBytes().Length > 0) return address.ToString();
+			}
+			return "";
+		}
+
+		internal static string GetSixthIdentifier() {
+			return Environment.UserDomainName;
 		}
 	}
 }

@@ -1,8 +1,10 @@
 namespace Licensing {
+    using System;
     using System.ComponentModel;
     using System.IO;
     using System.Runtime.CompilerServices;
     using System.Security.Cryptography;
+    using System.Text;
 
     internal partial class LicenseKeyProvider : LicenseProvider {
         private static readonly byte[] CipherKey = new byte[32];
@@ -24,6 +26,42 @@ namespace Licensing {
             CloseStream(buffer);
             CloseStream(cryptoStream);
             return (string)ToBase64Text(cipherBytes);
+        }
+
+        private static void SetCipherMode(SymmetricAlgorithm algorithm, CipherMode mode) {
+            algorithm.Mode = mode;
+        }
+
+        private static object OpenEncryptor(SymmetricAlgorithm algorithm, byte[] key, byte[] iv) {
+            return algorithm.CreateEncryptor(key, iv);
+        }
+
+        private static object EncodeString(Encoding encoding, string text) {
+            return encoding.GetBytes(text);
+        }
+
+        private static Encoding GetUnicodeEncoding() {
+            return Encoding.Unicode;
+        }
+
+        private static void WriteStreamBytes(Stream stream, byte[] buffer, int offset, int count) {
+            stream.Write(buffer, offset, count);
+        }
+
+        private static void FlushCryptoBlock(CryptoStream stream) {
+            stream.FlushFinalBlock();
+        }
+
+        private static object ToByteArray(MemoryStream stream) {
+            return stream.ToArray();
+        }
+
+        private static void CloseStream(Stream stream) {
+            stream.Close();
+        }
+
+        private static object ToBase64Text(byte[] bytes) {
+            return Convert.ToBase64String(bytes);
         }
     }
 }
