@@ -11,7 +11,7 @@ namespace Licensing {
     internal partial class LicenseKeyProvider : LicenseProvider {
 
         /// <summary>
-        /// Checks the licence file <type.FullName>.lic in the folder of type's assembly.
+        /// Checks the licence file named type.FullName + ".lic" in the folder of type's assembly.
         /// </summary>
         public override License GetLicense(LicenseContext context, Type type, object instance, bool allowExceptions) {
             lock (LicenseLock) {
