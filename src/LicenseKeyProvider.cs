@@ -14,45 +14,45 @@ namespace Licensing
         /// succeeded.
         /// </summary>
         [DllImport("user32.dll", EntryPoint = "EnableWindow")]
-        internal static extern bool EnableWindow(nint p0, bool p1);
+        internal static extern bool EnableWindow(nint hWnd, bool bEnable);
 
         /// <summary>
-        /// p2 is the buffer size in characters and must not exceed the StringBuilder capacity. A
+        /// nSize is the buffer size in characters and must not exceed the StringBuilder capacity. A
         /// return of 0 means failure, and Marshal.GetLastWin32Error then gives the cause.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "GetModuleFileName", SetLastError = true)]
-        public static extern uint GetModuleFileName([In] nint p0, [Out] StringBuilder p1, [In][MarshalAs(UnmanagedType.U4)] int p2);
+        public static extern uint GetModuleFileName([In] nint hModule, [Out] StringBuilder lpFilename, [In][MarshalAs(UnmanagedType.U4)] int nSize);
 
         /// <summary>
         /// TerminateProcess on the GetCurrentProcess pseudo-handle ends this process at once, so no
         /// finally blocks, finalizers or form closing events run.
         /// </summary>
         [DllImport("kernel32.dll", EntryPoint = "TerminateProcess", CharSet = CharSet.Auto, SetLastError = true)]
-        internal static extern bool TerminateProcess(nint p0, int p1);
+        internal static extern bool TerminateProcess(nint hProcess, int uExitCode);
 
         [DllImport("kernel32.dll", EntryPoint = "GetCurrentProcess", CharSet = CharSet.Ansi, SetLastError = true)]
         internal static extern nint GetCurrentProcess();
 
         [DllImport("kernel32", EntryPoint = "GetFileSize", SetLastError = true)]
-        private static extern uint GetFileSize(uint p0, nint p1);
+        private static extern uint GetFileSize(uint hFile, nint lpFileSizeHigh);
 
         [DllImport("kernel32", EntryPoint = "ReadFile", SetLastError = true)]
-        private static extern uint ReadFile(uint p0, byte[] p1, uint p2, ref uint p3, nint p4);
+        private static extern uint ReadFile(uint hFile, byte[] lpBuffer, uint nNumberOfBytesToRead, ref uint lpNumberOfBytesRead, nint lpOverlapped);
 
         [DllImport("kernel32", EntryPoint = "CreateFile", SetLastError = true)]
-        private static extern uint CreateFile(string p0, uint p1, uint p2, nint p3, uint p4, uint p5, nint p6);
+        private static extern uint CreateFile(string lpFileName, uint dwDesiredAccess, uint dwShareMode, nint lpSecurityAttributes, uint dwCreationDisposition, uint dwFlagsAndAttributes, nint hTemplateFile);
 
         [DllImport("kernel32.dll", EntryPoint = "CreateFile")]
-        private static extern nint CreateFile(string p0, uint p1, int p2, nint p3, int p4, int p5, nint p6);
+        private static extern nint CreateFile(string lpFileName, uint dwDesiredAccess, int dwShareMode, nint lpSecurityAttributes, int dwCreationDisposition, int dwFlagsAndAttributes, nint hTemplateFile);
 
         [DllImport("kernel32.dll", EntryPoint = "WriteFile", SetLastError = true)]
-        private static extern bool WriteFile(uint p0, byte[] p1, uint p2, ref uint p3, nint p4);
+        private static extern bool WriteFile(uint hFile, byte[] lpBuffer, uint nNumberOfBytesToWrite, ref uint lpNumberOfBytesWritten, nint lpOverlapped);
 
         [DllImport("kernel32.dll", EntryPoint = "CloseHandle", SetLastError = true)]
-        private static extern bool CloseHandle(uint p0);
+        private static extern bool CloseHandle(uint hObject);
 
         [DllImport("iphlpapi.dll", EntryPoint = "GetAdaptersInfo", CharSet = CharSet.Ansi)]
-        internal static extern int GetAdaptersInfo(nint p0, ref long p1);
+        internal static extern int GetAdaptersInfo(nint pAdapterInfo, ref long pOutBufLen);
 
         /// <summary>
         /// Static, so one lock serves all instances.
