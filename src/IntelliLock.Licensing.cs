@@ -242,14 +242,14 @@ namespace Licensing {
         }
 
         internal class ActivationWrapper {
-            private object service;
+            private ActivationService service;
 
             public ActivationWrapper(string url) {
                 service = new ActivationService(url);
             }
 
             public byte[] Activate2(byte[] license) {
-                return ((ActivationService)service).Activate(license);
+                return service.Activate(license);
             }
         }
 
